@@ -23,8 +23,7 @@ namespace linker.messenger.serializer.memorypack
         public override void Serialize<TBufferWriter>(ref MemoryPackWriter<TBufferWriter> writer, scoped ref Updater186Info? value)
         {
             if (value is null) { writer.WriteNullObjectHeader(); return; }
-            var serializable = new SerializableUpdater186Info(value);
-            writer.WritePackable(serializable);
+            writer.WritePackable(new SerializableUpdater186Info(value));
         }
 
         public override void Deserialize(ref MemoryPackReader reader, scoped ref Updater186Info? value)
@@ -32,8 +31,7 @@ namespace linker.messenger.serializer.memorypack
             // Advance(1) consumes the one-byte null header so the reader stays aligned for the
             // data that follows.
             if (reader.PeekIsNull()) { reader.Advance(1); value = null; return; }
-            var deserialized = reader.ReadPackable<SerializableUpdater186Info>();
-            value = deserialized.info;
+            value = reader.ReadPackable<SerializableUpdater186Info>().info;
         }
     }
 }
